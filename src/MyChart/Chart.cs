@@ -105,11 +105,16 @@ namespace MyChart
                         points.Add(new PointF(plot.Left + x * dx, plot.Bottom - (rows[x][i] - min) / (max - min) * plot.Height));
                     }
                 }
-                if (points.Count > 1)
+                using (Pen pen = new Pen(LineColors[i % LineColors.Length], 2))
                 {
-                    using (Pen pen = new Pen(LineColors[i % LineColors.Length], 2))
+                    if (points.Count > 1)
                     {
                         g.DrawLines(pen, points.ToArray());
+                    }
+                    else if (points.Count == 1)
+                    {
+                        //只有一个点时画成小圆
+                        g.DrawEllipse(pen, points[0].X - 2, points[0].Y - 2, 4, 4);
                     }
                 }
             }
