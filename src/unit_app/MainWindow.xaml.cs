@@ -28,39 +28,39 @@ namespace unit_app
             public bool Pause { get; set; }
             public DateTime OldTime { get; set; }
         }
-        public static List<TimesDate> listPersion = new List<TimesDate>();
+        public static List<TimesDate> listTimes = new List<TimesDate>();
         public static string setTimesData(string cmd)
         {
             try
             {
                 for (int i = 0; i < 100; i++)
                 {
-                    bool flag = true;
+                    bool isNew = true;
                     TimesDate timesDate = new TimesDate();
-                    string shuzu = "\"Time" + i + "_Name\":\"";
-                    string shuzu1 = "\"Time" + i + "_Delay\":\"";
-                    int n = cmd.IndexOf(shuzu);
-                    int m = cmd.IndexOf(shuzu1);
+                    string nameKey = "\"Time" + i + "_Name\":\"";
+                    string delayKey = "\"Time" + i + "_Delay\":\"";
+                    int n = cmd.IndexOf(nameKey);
+                    int m = cmd.IndexOf(delayKey);
                     if (n >= 0 && m >= 0)
                     {
                         timesDate.Cnt = 0;
                         timesDate.Pause = false;
                         timesDate.OldTime = DateTime.Now;
-                        timesDate.Name = cmd.Substring(n + shuzu.Length, cmd.IndexOf("\"", n + shuzu.Length) - (n + shuzu.Length));
-                        timesDate.Delay = Convert.ToInt64(cmd.Substring(m + shuzu1.Length, cmd.IndexOf("\"", m + shuzu1.Length) - (m + shuzu1.Length)));
-                        for (int j = 0; j < listPersion.Count; j++)
+                        timesDate.Name = cmd.Substring(n + nameKey.Length, cmd.IndexOf("\"", n + nameKey.Length) - (n + nameKey.Length));
+                        timesDate.Delay = Convert.ToInt64(cmd.Substring(m + delayKey.Length, cmd.IndexOf("\"", m + delayKey.Length) - (m + delayKey.Length)));
+                        for (int j = 0; j < listTimes.Count; j++)
                         {
-                            if (listPersion[j].Name == timesDate.Name)
+                            if (listTimes[j].Name == timesDate.Name)
                             {
-                                flag = false;
-                                listPersion[j].Delay = timesDate.Delay;
-                                listPersion[j].Pause = false;
+                                isNew = false;
+                                listTimes[j].Delay = timesDate.Delay;
+                                listTimes[j].Pause = false;
                                 break;
                             }
                         }
-                        if (flag)
+                        if (isNew)
                         {
-                            listPersion.Add(timesDate);
+                            listTimes.Add(timesDate);
                         }
                     }
                     else
@@ -80,15 +80,15 @@ namespace unit_app
             clear = clear.ToLower();
             if (clear == "all")
             {
-                listPersion.Clear();
+                listTimes.Clear();
             }
             else
             {
-                for (int i = 0; i < listPersion.Count; i++)
+                for (int i = 0; i < listTimes.Count; i++)
                 {
-                    if (listPersion[i].Name == Name)
+                    if (listTimes[i].Name == Name)
                     {
-                        listPersion.RemoveAt(i);
+                        listTimes.RemoveAt(i);
                     }
                 }
             }
@@ -98,13 +98,13 @@ namespace unit_app
         {
             try
             {
-                for (int i = 0; i < listPersion.Count; i++)
+                for (int i = 0; i < listTimes.Count; i++)
                 {
-                    if (listPersion[i].Name == fun)
+                    if (listTimes[i].Name == fun)
                     {
-                        listPersion[i].Cnt = 0;
-                        listPersion[i].OldTime = DateTime.Now;
-                        listPersion[i].Delay = Convert.ToInt64(delay);
+                        listTimes[i].Cnt = 0;
+                        listTimes[i].OldTime = DateTime.Now;
+                        listTimes[i].Delay = Convert.ToInt64(delay);
                         break;
                     }
                 }
@@ -119,13 +119,13 @@ namespace unit_app
         {
             try
             {
-                for (int i = 0; i < listPersion.Count; i++)
+                for (int i = 0; i < listTimes.Count; i++)
                 {
-                    if (listPersion[i].Name == fun)
+                    if (listTimes[i].Name == fun)
                     {
-                        listPersion[i].Cnt = 0;
-                        listPersion[i].Pause = flag;
-                        listPersion[i].OldTime = DateTime.Now;
+                        listTimes[i].Cnt = 0;
+                        listTimes[i].Pause = flag;
+                        listTimes[i].OldTime = DateTime.Now;
                         break;
                     }
                 }
@@ -136,25 +136,25 @@ namespace unit_app
             }
             return "ok";
         }
-        private static Thread Thread1;
-        private void myThread(object sta)
+        private static Thread timesThread;
+        private void TimesLoop(object state)
         {
             while (true)
             {
                 try
                 {
-                    for (int i = 0; i < listPersion.Count; i++)
+                    for (int i = 0; i < listTimes.Count; i++)
                     {
                         DateTime Current = DateTime.Now;
-                        TimeSpan diff = Current.Subtract(listPersion[i].OldTime);
-                        listPersion[i].OldTime = Current;
-                        if (diff.Ticks > 0 && !listPersion[i].Pause && listPersion[i].Delay > 0)
+                        TimeSpan diff = Current.Subtract(listTimes[i].OldTime);
+                        listTimes[i].OldTime = Current;
+                        if (diff.Ticks > 0 && !listTimes[i].Pause && listTimes[i].Delay > 0)
                         {
-                            listPersion[i].Cnt += diff.Ticks;
-                            if (listPersion[i].Cnt / 10000 >= listPersion[i].Delay)
+                            listTimes[i].Cnt += diff.Ticks;
+                            if (listTimes[i].Cnt / TimeSpan.TicksPerMillisecond >= listTimes[i].Delay)
                             {
-                                listPersion[i].Cnt -= listPersion[i].Delay * 10000;
-                                cefsharp.ExecuteScriptAsync(listPersion[i].Name + "()");
+                                listTimes[i].Cnt -= listTimes[i].Delay * TimeSpan.TicksPerMillisecond;
+                                cefsharp.ExecuteScriptAsync(listTimes[i].Name + "()");
                             }
                         }
                     }
@@ -169,13 +169,13 @@ namespace unit_app
         public string Version = "V35";
         //设置地址
         string Addr_ini = Directory.GetCurrentDirectory() + "\\Seting.ini";
-        #region 串口1
-        public void SerialInit()
+        #region 定时器
+        public void TimesInit()
         {
-            Thread1 = new Thread(new ParameterizedThreadStart(myThread));
-            Thread1.Priority = ThreadPriority.Lowest;
-            Thread1.IsBackground = true;
-            Thread1.Start();
+            timesThread = new Thread(new ParameterizedThreadStart(TimesLoop));
+            timesThread.Priority = ThreadPriority.Lowest;
+            timesThread.IsBackground = true;
+            timesThread.Start();
         }
 
         #endregion
@@ -1124,7 +1124,7 @@ namespace unit_app
             cefsharp.JavascriptObjectRepository.Register("JsObj", new CallbackObjectForJs(), false, BindingOptions.DefaultBinder);
             cefsharp.DownloadHandler = new MyDownloadHandler();
             cefsharp.MenuHandler = new MenuHandler();
-            SerialInit();
+            TimesInit();
             fw = this;
         }
         #region 窗体
@@ -1206,7 +1206,7 @@ namespace unit_app
         {
             try
             {
-                Thread1.Abort();
+                timesThread.Abort();
                 cefsharp.CloseDevTools();
                 cefsharp.GetBrowser().CloseBrowser(true);
                 cefsharp.Dispose();
