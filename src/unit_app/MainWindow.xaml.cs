@@ -69,9 +69,9 @@ namespace unit_app
                     }
                 }
             }
-            catch (Exception str)
+            catch (Exception e)
             {
-                return str.Message.ToString();
+                return e.Message;
             }
             return "ok";
         }
@@ -109,9 +109,9 @@ namespace unit_app
                     }
                 }
             }
-            catch (Exception str)
+            catch (Exception e)
             {
-                return str.Message.ToString();
+                return e.Message;
             }
             return "ok";
         }
@@ -130,9 +130,9 @@ namespace unit_app
                     }
                 }
             }
-            catch (Exception str)
+            catch (Exception e)
             {
-                return str.Message.ToString();
+                return e.Message;
             }
             return "ok";
         }
@@ -292,7 +292,7 @@ namespace unit_app
                 }
                 catch (Exception e)
                 {
-                    System.Windows.MessageBox.Show(e.Message.ToString());
+                    System.Windows.MessageBox.Show(e.Message);
                     return "False";
                 }
             }
@@ -350,7 +350,7 @@ namespace unit_app
                     }
                     str = str.Substring(0, str.Length - 1);
                     str += "]}";
-                    str = new my_Serial().StrToJson(str);
+                    str = my_Serial.StrToJson(str);
                     return str;
 
                 }
@@ -543,7 +543,7 @@ namespace unit_app
                 }
                 catch
                 {
-                    return new my_Serial().StrToJson("{'status':'Error: Serial Failed', 'data': ''}");
+                    return my_Serial.StrToJson("{'status':'Error: Serial Failed', 'data': ''}");
                 }
             }
             #endregion
@@ -680,7 +680,7 @@ namespace unit_app
                 }
                 catch(Exception e)
                 {
-                    return e.Message.ToString();
+                    return e.Message;
                 }
             }
             #endregion
@@ -776,7 +776,7 @@ namespace unit_app
                 }
                 catch (Exception e)
                 {
-                    return e.Message.ToString();
+                    return e.Message;
                 }
             }
 
@@ -791,10 +791,10 @@ namespace unit_app
                 {
                     SeriesPort.Write(OutBuffer, 0, OutBuffer.Length);
                 }
-                catch (Exception str)
+                catch (Exception e)
                 {
                     flag = 1;
-                    System.Windows.MessageBox.Show(str.Message.ToString());
+                    System.Windows.MessageBox.Show(e.Message);
                 }
                 FreeTime = DateTime.Now;
                 return flag.ToString();
@@ -813,7 +813,7 @@ namespace unit_app
                 }
                 catch (Exception e)
                 {
-                    System.Windows.MessageBox.Show(e.Message.ToString());
+                    System.Windows.MessageBox.Show(e.Message);
                 }
                 return "false";
             }
@@ -822,7 +822,7 @@ namespace unit_app
             /// </summary>
             /// <param name="str"></param>
             /// <returns></returns>
-            public string StrToJson(string str)
+            public static string StrToJson(string str)
             {
                 str = str.Replace("\r", "");
                 str = str.Replace("\n", "");
