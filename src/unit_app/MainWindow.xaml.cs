@@ -1042,36 +1042,33 @@ namespace unit_app
         /// <summary>
         /// 动态生成chart
         /// </summary>
-        /// <param name="s"></param>
+        /// <param name="str"></param>
         /// <returns></returns>
-        public static string ChartInit(string s)
+        public static string ChartInit(string str)
         {
-            Action<string> fun = new Action<string>((string str) => {
-                ArrayList ss = new ArrayList();
-                int n = 0;
-                while (n < str.Length)
+            ArrayList parts = new ArrayList();
+            int n = 0;
+            while (n < str.Length)
+            {
+                int m = str.IndexOf(",", n);
+                if (m >= 0)
                 {
-                    int m = str.IndexOf(",", n);
-                    if (m >= 0)
-                    {
-                        ss.Add(str.Substring(n, m - n));
-                        n = m + 1;
-                    }
-                    else
-                    {
-                        ss.Add(str.Substring(n, str.Length - n));
-                        break;
-                    }
+                    parts.Add(str.Substring(n, m - n));
+                    n = m + 1;
                 }
-                string[] ss1 = new string[ss.Count];
-                for (int i = 0; i < ss.Count; i++)
+                else
                 {
-                    ss1[i] = (string)ss[i];
+                    parts.Add(str.Substring(n, str.Length - n));
+                    break;
                 }
-                if (chart != null) chart.Dispose();
-                chart = new Chart(ss1);
-            });
-            fun(s);
+            }
+            string[] names = new string[parts.Count];
+            for (int i = 0; i < parts.Count; i++)
+            {
+                names[i] = (string)parts[i];
+            }
+            if (chart != null) chart.Dispose();
+            chart = new Chart(names);
             return "ok";
         }
         /// <summary>
@@ -1081,28 +1078,28 @@ namespace unit_app
         /// <returns></returns>
         public static string ChartAdd(string str)
         {
-            ArrayList ss = new ArrayList();
+            ArrayList parts = new ArrayList();
             int n = 0;
             while (n < str.Length)
             {
                 int m = str.IndexOf(",", n);
                 if (m >= 0)
                 {
-                    ss.Add(str.Substring(n, m - n));
+                    parts.Add(str.Substring(n, m - n));
                     n = m + 1;
                 }
                 else
                 {
-                    ss.Add(str.Substring(n, str.Length - n));
+                    parts.Add(str.Substring(n, str.Length - n));
                     break;
                 }
             }
-            float[] ss1 = new float[ss.Count];
-            for (int i = 0; i < ss.Count; i++)
+            float[] values = new float[parts.Count];
+            for (int i = 0; i < parts.Count; i++)
             {
-                ss1[i] = (float)Convert.ToDouble(ss[i]);
+                values[i] = (float)Convert.ToDouble(parts[i]);
             }
-            chart.Updata(ss1);
+            chart.Updata(values);
             return "ok";
         }
 
