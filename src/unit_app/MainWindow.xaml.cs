@@ -852,9 +852,9 @@ namespace unit_app
                 string str = "";
                 string buff = "";
                 string json = "";
-                int cnt0 = 0;
-                int cnt1 = 0;
-                int cnt2 = 0;
+                int idleTime = 0;
+                int totalTime = 0;
+                int lastRxdCnt = 0;
                 //数据类型
                 if (StrFlag.ToLower() == "string")
                 {
@@ -873,12 +873,12 @@ namespace unit_app
                         try
                         {
                             FreeTime = DateTime.Now;
-                            if (cnt2 != RxdCnt && cnt1 < MaxTime)
+                            if (lastRxdCnt != RxdCnt && totalTime < MaxTime)
                             {
-                                cnt0 = 0;
-                                cnt2 = RxdCnt;
+                                idleTime = 0;
+                                lastRxdCnt = RxdCnt;
                             }
-                            else if ((cnt0 >= MinTime && RxdCnt > 0) || (cnt1 >= MaxTime))
+                            else if ((idleTime >= MinTime && RxdCnt > 0) || (totalTime >= MaxTime))
                             {
                                 if (StrFlag.ToLower() == "string")
                                 {
@@ -897,8 +897,8 @@ namespace unit_app
                                 json = StrToJson("{'cmd':'" + cmd + "', 'status':'ok', 'data': '" + buff + "'}");
                                 break;
                             }
-                            cnt0++;
-                            cnt1++;
+                            idleTime++;
+                            totalTime++;
                             while (oldTime.Millisecond == DateTime.Now.Millisecond)
                             {
                                 Thread.Sleep(0);
@@ -1141,23 +1141,23 @@ namespace unit_app
             url = HttpUtility.UrlDecode(url.Substring(8, url.Length - 8));
             int n = url.LastIndexOf("/") + 1;
             int m = url.LastIndexOf(".html");
-            string str = url.Substring(n, m - n);
-           string str1 = File.ReadAllText(url, Encoding.UTF8);
-            n = str1.IndexOf("script src=\"");
-            m = str1.IndexOf("\"></script>");
-            string str2 = "jquery-3.3.1.min.js";
+            string name = url.Substring(n, m - n);
+           string html = File.ReadAllText(url, Encoding.UTF8);
+            n = html.IndexOf("script src=\"");
+            m = html.IndexOf("\"></script>");
+            string jquery = "jquery-3.3.1.min.js";
             if (n >= 0 && m >= 0)
             {
-                string str3 = str1.Substring(m - str2.Length, str2.Length);
-                if (str3 != str2)
+                string scriptName = html.Substring(m - jquery.Length, jquery.Length);
+                if (scriptName != jquery)
                 {
-                    string its = "";
-                    its += "\r\n";
-                    its += "      <script src=\"../jquery/jquery-3.3.1.min.js\"></script>\r\n";
-                    its += "      <script src=\"files/"+str+"/login.js\"></script>\r\n";
-                    its += "\r\n";
-                    str1 = str1.Insert(n - 2, its);
-                    File.WriteAllText(url, str1, Encoding.UTF8);
+                    string scripts = "";
+                    scripts += "\r\n";
+                    scripts += "      <script src=\"../jquery/jquery-3.3.1.min.js\"></script>\r\n";
+                    scripts += "      <script src=\"files/"+name+"/login.js\"></script>\r\n";
+                    scripts += "\r\n";
+                    html = html.Insert(n - 2, scripts);
+                    File.WriteAllText(url, html, Encoding.UTF8);
                 }
             }
             return false;
