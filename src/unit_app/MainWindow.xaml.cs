@@ -651,7 +651,7 @@ namespace unit_app
                 return "ok";
             }
         }
-        #region 串口2
+        #region 串口类
         public class my_Serial
         {
             #region 子线程方法
